@@ -520,7 +520,7 @@ namespace GppProxyEx
       }
 
       parameters = new GppProxy.MGeneralFormatConverter();
-      parameters.SetFromFileType(InputFormat);
+      parameters.SetFromFileType((GppProxy.MRawDataType)InputFormat);
       switch (OutputFormat)
       {
         case RawDataType.RINEX_210:
