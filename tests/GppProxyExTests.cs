@@ -109,6 +109,7 @@ public class GppProxyExTests : IDisposable
 
     Wait(converter);
     Assert.Equal((int)ConversionError.ERROR_NO, converter.GetCompletCode());
+    Assert.All(converter.OutputFileList, output => Assert.True(File.Exists(output)));
     string text = File.ReadAllText(converter.OutputFileList[5]);
     Assert.Contains("from: MASHTECH\nto: MRINEX\nrinex format: MRINEX_211\nopus mode: False", text);
     Assert.Contains("GLONASS False", text);
