@@ -138,6 +138,8 @@ public class GNSSTests : IDisposable
 
         Assert.Equal("-45° 07' 30.00000\"", converter.ConvertToString(-45.125));
         Assert.Equal(-45.125, (double)converter.ConvertFromString("45° 07' 30\" S"), 12);
+        Assert.Equal("-0° 30' 00.00000\"", converter.ConvertToString(-0.5));
+        Assert.Equal(-0.5, (double)converter.ConvertFromString(converter.ConvertToString(-0.5)), 12);
     }
 
     [Fact]
@@ -149,6 +151,7 @@ public class GNSSTests : IDisposable
         Settings settings = new Settings { AngularUnit = AngularUnit.DegreesMinnutes };
         Application.Units = settings;
         Assert.Equal("-10° 30.0000000'", converter.ConvertToString(-10.5));
+        Assert.Equal("-0° 30.0000000'", converter.ConvertToString(-0.5));
         Assert.Equal("10° 00.0000000'", converter.ConvertToString(9.9999999999));
 
         settings.AngularUnit = AngularUnit.DecimalDegrees;

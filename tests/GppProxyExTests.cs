@@ -64,6 +64,7 @@ public class GppProxyExTests : IDisposable
   [InlineData("abcd0750.24o", RawDataType.RINEX_300, 8, "abcd0750.24o")]
   [InlineData("abcd0750.24o", RawDataType.RINEX_302, 13, "ABCD00XXX_R_20240750000_01D_30S_MO.RNX")]
   [InlineData("ABCD24031502.grw", RawDataType.RINEX_211, 6, "abcd0752.24o")]
+  [InlineData("ABCD24133102.grw", RawDataType.RINEX_211, 6, "abcdddd2.yyo")]
   [InlineData("ABCD0457.T02", RawDataType.RINEX_211, 6, "abcd0457.24o")]
   public void OutputFormat_BuildsNamesFromInputName(string input, RawDataType output, int count, string first)
   {

@@ -157,10 +157,11 @@ namespace GppProxyEx
             int yeari, dayType, dayi, yy, n;
             if (int.TryParse(InputFileName.Substring(4, 2), out yeari)
                 && int.TryParse(InputFileName.Substring(6, 2), out dayType)
-                && int.TryParse(InputFileName.Substring(8, 2), out dayi))
+                && int.TryParse(InputFileName.Substring(8, 2), out dayi)
+                && dayType >= 1 && dayType <= 12 && dayi >= 1 && dayi <= DateTime.DaysInMonth(FullYear(yeari), dayType))
             {
               // SiRF names carry year, month and day, e.g. "ABCD24031502" gives 2024-03-15, day
-              // 075, session 02; an out-of-range month or day throws.
+              // 075, session 02; an out-of-range month or day keeps the placeholders.
               DateTime dt = new DateTime(FullYear(yeari), dayType, dayi);
               yy = dt.Year % 100;
               this.yy = string.Format("{0:00}", yy);

@@ -54,7 +54,7 @@ namespace GNSS
                         degrees += 1;
                     }
 
-                    return string.Format("{0}° {1:00.0000000}'", degrees * sign, angle);
+                    return string.Format("{0}{1}° {2:00.0000000}'", sign < 0 ? "-" : "", degrees, angle);
                 }
 
                 // Check for Angular Units Degrees Minutes Seconds.
@@ -80,7 +80,7 @@ namespace GNSS
                     }
                 }
 
-                return string.Format("{0}° {1:00}' {2:00.00000}\"", degrees * sign, minutes, seconds);
+                return string.Format("{0}{1}° {2:00}' {3:00.00000}\"", sign < 0 ? "-" : "", degrees, minutes, seconds);
             }
 
             return base.ConvertTo(context, culture, value, destinationType);
