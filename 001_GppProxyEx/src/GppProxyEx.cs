@@ -154,15 +154,15 @@ namespace GppProxyEx
             ssss = InputFileName.Substring(0, 4);
           if (InputFileName.Length >= 12)
           {
-            int yeari, dayType, dayi, yy, n;
+            int yeari, month, day, yy, n;
             if (int.TryParse(InputFileName.Substring(4, 2), out yeari)
-                && int.TryParse(InputFileName.Substring(6, 2), out dayType)
-                && int.TryParse(InputFileName.Substring(8, 2), out dayi)
-                && dayType >= 1 && dayType <= 12 && dayi >= 1 && dayi <= DateTime.DaysInMonth(FullYear(yeari), dayType))
+                && int.TryParse(InputFileName.Substring(6, 2), out month)
+                && int.TryParse(InputFileName.Substring(8, 2), out day)
+                && month >= 1 && month <= 12 && day >= 1 && day <= DateTime.DaysInMonth(FullYear(yeari), month))
             {
               // SiRF names carry year, month and day, e.g. "ABCD24031502" gives 2024-03-15, day
               // 075, session 02; an out-of-range month or day keeps the placeholders.
-              DateTime dt = new DateTime(FullYear(yeari), dayType, dayi);
+              DateTime dt = new DateTime(FullYear(yeari), month, day);
               yy = dt.Year % 100;
               this.yy = string.Format("{0:00}", yy);
               this.mm = string.Format("{0:MM}", dt);
@@ -189,13 +189,13 @@ namespace GppProxyEx
             ssss = InputFileName.Substring(0, 4);
           if (InputFileName.Length >= 11)
           {
-            int yeari, dayType;
+            int yeari, dayOfYear;
             if (int.TryParse(InputFileName.Substring(9, 2), out yeari)
-                && int.TryParse(InputFileName.Substring(4, 3), out dayType))
+                && int.TryParse(InputFileName.Substring(4, 3), out dayOfYear))
             {
               // RINEX names carry day-of-year at 4..6 and year at 9..10, e.g. "abcd0750.24o" gives
               // 2024-03-15; day 0 gives the last day of the previous year.
-              DateTime dt = new DateTime(FullYear(yeari), 1, 1) + new TimeSpan(dayType - 1, 0, 0, 0);
+              DateTime dt = new DateTime(FullYear(yeari), 1, 1) + new TimeSpan(dayOfYear - 1, 0, 0, 0);
               int yy = dt.Year % 100;
               this.yy = string.Format("{0:00}", yy);
               this.mm = string.Format("{0:MM}", dt);
@@ -223,11 +223,11 @@ namespace GppProxyEx
             ssss = InputFileName.Substring(1, 4);
           if (InputFileName.Length >= 12)
           {
-            int yeari, dayType;
+            int yeari, dayOfYear;
             if (int.TryParse(InputFileName.Substring(6, 2), out yeari)
-                && int.TryParse(InputFileName.Substring(9, 3), out dayType))
+                && int.TryParse(InputFileName.Substring(9, 3), out dayOfYear))
             {
-              DateTime dt = new DateTime(FullYear(yeari), 1, 1) + new TimeSpan(dayType - 1, 0, 0, 0);
+              DateTime dt = new DateTime(FullYear(yeari), 1, 1) + new TimeSpan(dayOfYear - 1, 0, 0, 0);
               int yy = dt.Year % 100;
               this.yy = string.Format("{0:00}", yy);
               this.mm = string.Format("{0:MM}", dt);
