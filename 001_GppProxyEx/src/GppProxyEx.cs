@@ -154,7 +154,7 @@ namespace GppProxyEx
             ssss = InputFileName.Substring(0, 4);
           if (InputFileName.Length >= 12)
           {
-            int yeari, month, day, yy, n;
+            int yeari, month, day, n;
             if (int.TryParse(InputFileName.Substring(4, 2), out yeari)
                 && int.TryParse(InputFileName.Substring(6, 2), out month)
                 && int.TryParse(InputFileName.Substring(8, 2), out day)
@@ -163,8 +163,7 @@ namespace GppProxyEx
               // SiRF names carry year, month and day, e.g. "ABCD24031502" gives 2024-03-15, day
               // 075, session 02; an out-of-range month or day keeps the placeholders.
               DateTime dt = new DateTime(FullYear(yeari), month, day);
-              yy = dt.Year % 100;
-              this.yy = string.Format("{0:00}", yy);
+              this.yy = string.Format("{0:00}", dt.Year % 100);
               this.mm = string.Format("{0:MM}", dt);
               this.dd = string.Format("{0:dd}", dt);
               this.ddd = string.Format("{0:000}", dt.DayOfYear);
@@ -178,9 +177,7 @@ namespace GppProxyEx
               this.n = this.nn[1];
               // Sessions are clamped at 25 so the letter stays within 'A'..'Z'; session 0 maps to
               // 'A', 2 to 'C', 30 to 'Z'.
-              int a = System.Math.Min(25, n);
-              char c = (char)('A' + a);
-              this.c = c;
+              this.c = (char)('A' + System.Math.Min(25, n));
             }
           }
           break;
@@ -196,8 +193,7 @@ namespace GppProxyEx
               // RINEX names carry day-of-year at 4..6 and year at 9..10, e.g. "abcd0750.24o" gives
               // 2024-03-15; day 0 gives the last day of the previous year.
               DateTime dt = new DateTime(FullYear(yeari), 1, 1) + new TimeSpan(dayOfYear - 1, 0, 0, 0);
-              int yy = dt.Year % 100;
-              this.yy = string.Format("{0:00}", yy);
+              this.yy = string.Format("{0:00}", dt.Year % 100);
               this.mm = string.Format("{0:MM}", dt);
               this.dd = string.Format("{0:dd}", dt);
               this.ddd = string.Format("{0:000}", dt.DayOfYear);
@@ -210,9 +206,7 @@ namespace GppProxyEx
             {
               this.nn = string.Format("{0:00}", n);
               this.n = this.nn[1];
-              int a = System.Math.Min(25, n);
-              char c = (char)('A' + a);
-              this.c = c;
+              this.c = (char)('A' + System.Math.Min(25, n));
             }
           }
           break;
@@ -228,8 +222,7 @@ namespace GppProxyEx
                 && int.TryParse(InputFileName.Substring(9, 3), out dayOfYear))
             {
               DateTime dt = new DateTime(FullYear(yeari), 1, 1) + new TimeSpan(dayOfYear - 1, 0, 0, 0);
-              int yy = dt.Year % 100;
-              this.yy = string.Format("{0:00}", yy);
+              this.yy = string.Format("{0:00}", dt.Year % 100);
               this.mm = string.Format("{0:MM}", dt);
               this.dd = string.Format("{0:dd}", dt);
               this.ddd = string.Format("{0:000}", dt.DayOfYear);
@@ -240,8 +233,7 @@ namespace GppProxyEx
             c = InputFileName.ToUpper()[5];
             // The session letter is turned back into a number, 'A' giving 0 and 'C' giving 2;
             // characters below 'A' give 0, but lower letters are already upper-cased.
-            int a = System.Math.Max(0, c - 'A');
-            this.nn = string.Format("{0:00}", a);
+            this.nn = string.Format("{0:00}", System.Math.Max(0, c - 'A'));
             this.n = this.nn[1];
           }
           break;
@@ -260,9 +252,7 @@ namespace GppProxyEx
               // Only the second digit of the two-digit session is kept, so sessions 3 and 13 both
               // give '3' in RINEX names.
               this.n = this.nn[1];
-              int a = System.Math.Min(25, session);
-              char c = (char)('A' + a);
-              this.c = c;
+              this.c = (char)('A' + System.Math.Min(25, session));
               ssss = InputFileName.Substring(0, 4);
 
               // The year comes from the T02 check, not from the name; month and day are not set,
@@ -357,10 +347,9 @@ namespace GppProxyEx
           case RawDataType.RINEX_300:
           case RawDataType.RINEX_301:
             {
-              string year = yy;
               // For example station ABCD, day 075, session 0, year 24 gives abcd0750.24o,
               // abcd0750.24n and so on.
-              string daynn = ssss.ToLower() + ddd + n + "." + year;
+              string daynn = ssss.ToLower() + ddd + n + "." + yy;
               outputFileList.Add(Path.Combine(OutputFolder, daynn + "o"));
               outputFileList.Add(Path.Combine(OutputFolder, daynn + "n"));
               outputFileList.Add(Path.Combine(OutputFolder, daynn + "g"));
@@ -600,7 +589,7 @@ namespace GppProxyEx
       // absolute value, so it is not negative.
       uint iTime = Convert.ToUInt32(Math.Abs((Info.Met.Time - new DateTime(1970, 1, 1)).TotalSeconds));
       parameters.SetDefaultDataForMetFiles(
-        Info.Met.Pr, Info.Met.Td, Info.Met.Hr, Info.Met.Zw, (long)iTime,
+        Info.Met.Pr, Info.Met.Td, Info.Met.Hr, Info.Met.Zw, iTime,
         Info.Met.MarkerName, Info.Met.Comment, Info.Met.RunBy);
 
       parameters.StartAsync();
