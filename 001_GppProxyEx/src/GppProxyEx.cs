@@ -369,37 +369,37 @@ namespace GppProxyEx
             break;
           case RawDataType.RINEX_302:
             {
-              string rnxOutputName;
-              string rnxInputName;
-              if ((short)ConversionError.ERROR_NO == GppProxy.Gpp.MGetRINEX302FileNames(InputFilePath, out rnxOutputName, out rnxInputName))
+              string rnxObsName;
+              string rnxNavName;
+              if ((short)ConversionError.ERROR_NO == GppProxy.Gpp.MGetRINEX302FileNames(InputFilePath, out rnxObsName, out rnxNavName))
               {
-                rnxOutputName = rnxOutputName.Replace("????", ssss.ToUpper());
-                rnxInputName = rnxInputName.Replace("????", ssss.ToUpper());
+                rnxObsName = rnxObsName.Replace("????", ssss.ToUpper());
+                rnxNavName = rnxNavName.Replace("????", ssss.ToUpper());
 
                 // The last six characters of each returned name are dropped so that the
                 // constellation and file type letters plus ".RNX" can be appended.
-                rnxOutputName = rnxOutputName.Substring(0, rnxOutputName.Length - 6);
-                rnxInputName = rnxInputName.Substring(0, rnxInputName.Length - 6);
+                rnxObsName = rnxObsName.Substring(0, rnxObsName.Length - 6);
+                rnxNavName = rnxNavName.Substring(0, rnxNavName.Length - 6);
 
-                outputFileList.Add(Path.Combine(OutputFolder, rnxOutputName + "MO.RNX"));
-                outputFileList.Add(Path.Combine(OutputFolder, rnxInputName + "MN.RNX"));
+                outputFileList.Add(Path.Combine(OutputFolder, rnxObsName + "MO.RNX"));
+                outputFileList.Add(Path.Combine(OutputFolder, rnxNavName + "MN.RNX"));
 
-                outputFileList.Add(Path.Combine(OutputFolder, rnxOutputName + "GO.RNX"));
-                outputFileList.Add(Path.Combine(OutputFolder, rnxInputName + "GN.RNX"));
+                outputFileList.Add(Path.Combine(OutputFolder, rnxObsName + "GO.RNX"));
+                outputFileList.Add(Path.Combine(OutputFolder, rnxNavName + "GN.RNX"));
 
-                outputFileList.Add(Path.Combine(OutputFolder, rnxOutputName + "RO.RNX"));
-                outputFileList.Add(Path.Combine(OutputFolder, rnxInputName + "RN.RNX"));
+                outputFileList.Add(Path.Combine(OutputFolder, rnxObsName + "RO.RNX"));
+                outputFileList.Add(Path.Combine(OutputFolder, rnxNavName + "RN.RNX"));
 
-                outputFileList.Add(Path.Combine(OutputFolder, rnxOutputName + "SO.RNX"));
-                outputFileList.Add(Path.Combine(OutputFolder, rnxInputName + "SN.RNX"));
+                outputFileList.Add(Path.Combine(OutputFolder, rnxObsName + "SO.RNX"));
+                outputFileList.Add(Path.Combine(OutputFolder, rnxNavName + "SN.RNX"));
 
-                outputFileList.Add(Path.Combine(OutputFolder, rnxOutputName + "EO.RNX"));
-                outputFileList.Add(Path.Combine(OutputFolder, rnxInputName + "EN.RNX"));
+                outputFileList.Add(Path.Combine(OutputFolder, rnxObsName + "EO.RNX"));
+                outputFileList.Add(Path.Combine(OutputFolder, rnxNavName + "EN.RNX"));
 
-                outputFileList.Add(Path.Combine(OutputFolder, rnxOutputName + "JO.RNX"));
-                outputFileList.Add(Path.Combine(OutputFolder, rnxInputName + "JN.RNX"));
+                outputFileList.Add(Path.Combine(OutputFolder, rnxObsName + "JO.RNX"));
+                outputFileList.Add(Path.Combine(OutputFolder, rnxNavName + "JN.RNX"));
 
-                outputFileList.Add(Path.Combine(OutputFolder, rnxInputName + "MM.RNX"));
+                outputFileList.Add(Path.Combine(OutputFolder, rnxNavName + "MM.RNX"));
               }
               break;
             }

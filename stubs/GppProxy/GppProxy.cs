@@ -63,16 +63,16 @@ namespace GppProxy
     /// RINEX 3 long names for observations and navigation, with "????" for the station and the
     /// date of the file's last write time (UTC).
     /// </summary>
-    static public short MGetRINEX302FileNames(string path, out string rnxOutputName, out string rnxInputName)
+    static public short MGetRINEX302FileNames(string path, out string rnxObsName, out string rnxNavName)
     {
-      rnxOutputName = "";
-      rnxInputName = "";
+      rnxObsName = "";
+      rnxNavName = "";
       if (!File.Exists(path))
         return REFUSED;
       DateTime time = File.GetLastWriteTimeUtc(path);
       string start = string.Format("????00XXX_R_{0:0000}{1:000}0000_01D_", time.Year, time.DayOfYear);
-      rnxOutputName = start + "30S_MO.RNX";
-      rnxInputName = start + "MN.RNX";
+      rnxObsName = start + "30S_MO.RNX";
+      rnxNavName = start + "MN.RNX";
       return ACCEPTED;
     }
 
