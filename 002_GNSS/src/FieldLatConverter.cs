@@ -19,7 +19,7 @@ namespace GNSS
                 double angle = (double)value;
                 bool isSouth = false;
 
-                if (angle < 0.0f)
+                if (angle < 0.0)
                 {
                     isSouth = true;
                     angle = -angle;
