@@ -112,18 +112,18 @@ namespace GNSS
 
                 if (st.Length >= 3)
                 {
-                    double x = Convert.ToDouble(st[0]);
-                    double y = Convert.ToDouble(st[1]);
-                    double z = Convert.ToDouble(st[2]);
+                    double degrees = Convert.ToDouble(st[0]);
+                    double minutes = Convert.ToDouble(st[1]);
+                    double seconds = Convert.ToDouble(st[2]);
 
-                    return (x + y / 60 + z / 3600) * sign;
+                    return (degrees + minutes / 60 + seconds / 3600) * sign;
                 }
                 else if (st.Length >= 2)
                 {
-                    double x = Convert.ToDouble(st[0]);
-                    double y = Convert.ToDouble(st[1]);
+                    double degrees = Convert.ToDouble(st[0]);
+                    double minutes = Convert.ToDouble(st[1]);
 
-                    return (x + y / 60) * sign;
+                    return (degrees + minutes / 60) * sign;
                 }
                 else if (st.Length >= 1)
                 {
